@@ -166,12 +166,12 @@ public class TankCustomization : MonoBehaviour {
 			reloadPlusText.text = (50 + dataNode.GetUpgrade(dataNode.GetCurrentTank (), 2)).ToString();
 			damagePlusText.text = (50 + dataNode.GetUpgrade(dataNode.GetCurrentTank (), 3)).ToString();
 		} else if (dataNode.GetCurrentTank () == 1) {
-			armorBar.localScale = new Vector3 (1f * ((float)(50 + dataNode.GetUpgrade (dataNode.GetCurrentTank (), 0)) / 100), 1f);
+			armorBar.localScale = new Vector3 (1f * ((float)(40 + dataNode.GetUpgrade (dataNode.GetCurrentTank (), 0)) / 100), 1f);
 			speedBar.localScale = new Vector3 (1f * ((float)(65 + dataNode.GetUpgrade (dataNode.GetCurrentTank (), 1)) / 100), 1f);
 			reloadBar.localScale = new Vector3 (1f * ((float)(65 + dataNode.GetUpgrade (dataNode.GetCurrentTank (), 2)) / 100), 1f);
 			damageBar.localScale = new Vector3 (1f * ((float)(40 + dataNode.GetUpgrade (dataNode.GetCurrentTank (), 3)) / 100), 1f);
 
-			armorPlusText.text = (50 + dataNode.GetUpgrade(dataNode.GetCurrentTank (), 0)).ToString();
+			armorPlusText.text = (40 + dataNode.GetUpgrade(dataNode.GetCurrentTank (), 0)).ToString();
 			speedPlusText.text = (65 + dataNode.GetUpgrade(dataNode.GetCurrentTank (), 1)).ToString();
 			reloadPlusText.text = (65 + dataNode.GetUpgrade(dataNode.GetCurrentTank (), 2)).ToString();
 			damagePlusText.text = (40 + dataNode.GetUpgrade(dataNode.GetCurrentTank (), 3)).ToString();
