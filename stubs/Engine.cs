@@ -405,23 +405,26 @@ namespace UnityEngine {
 		Quaternion lr = Quaternion.identity;
 		Vector3 ls = Vector3.one;
 
+		// What the world pose is relative to: the parent, but a UI root (a canvas) lies in screen pixels.
+		Transform Space => this is RectTransform && !(parentT is RectTransform) ? null : parentT;
+
 		public Vector3 localPosition { get => lp; set => lp = value; }
 		public Quaternion localRotation { get => lr; set => lr = value; }
 		public Vector3 localScale { get => ls; set => ls = value; }
 		public Vector3 position {
-			get => parentT is null ? lp : parentT.TransformPoint(lp);
-			set => lp = parentT is null ? value : parentT.InverseTransformPoint(value);
+			get => Space is null ? lp : Space.TransformPoint(lp);
+			set => lp = Space is null ? value : Space.InverseTransformPoint(value);
 		}
 		public Quaternion rotation {
-			get => parentT is null ? lr : parentT.rotation * lr;
-			set => lr = parentT is null ? value : Quaternion.Inverse(parentT.rotation) * value;
+			get => Space is null ? lr : Space.rotation * lr;
+			set => lr = Space is null ? value : Quaternion.Inverse(Space.rotation) * value;
 		}
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public Vector3 forward => rotation * Vector3.forward;
 		public Vector3 up => rotation * Vector3.up;
 		public Vector3 right => rotation * Vector3.right;
-		Vector3 lossyScale => parentT is null ? ls : Mul(parentT.lossyScale, ls);
-		public Matrix4x4 localToWorldMatrix => parentT is null ? Matrix4x4.TRS(lp, lr, ls) : parentT.localToWorldMatrix * Matrix4x4.TRS(lp, lr, ls);
+		Vector3 lossyScale => Space is null ? ls : Mul(Space.lossyScale, ls);
+		public Matrix4x4 localToWorldMatrix => Space is null ? Matrix4x4.TRS(lp, lr, ls) : Space.localToWorldMatrix * Matrix4x4.TRS(lp, lr, ls);
 
 		public Transform parent { get => parentT; set => SetParent(value); }
 
@@ -463,11 +466,11 @@ namespace UnityEngine {
 		public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
 		public Vector3 TransformPoint(Vector3 p) {
 			p = lr * Mul(ls, p) + lp;
-			return parentT is null ? p : parentT.TransformPoint(p);
+			return Space is null ? p : Space.TransformPoint(p);
 		}
 
 		Vector3 InverseTransformPoint(Vector3 p) {
-			if (!(parentT is null)) p = parentT.InverseTransformPoint(p);
+			if (!(Space is null)) p = Space.InverseTransformPoint(p);
 			return Div(Quaternion.Inverse(lr) * (p - lp), ls);
 		}
 

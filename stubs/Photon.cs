@@ -1,6 +1,6 @@
 // Plain stand-in for Photon PUN 1.x: no server, it joins the devices of one run in-process.
 // Each Device has its own client (found by Device.Current); rooms, networked objects, RPCs and
-// serialized views pass between the devices through their Inboxes (run on their next frame).
+// serialized views pass between the devices through their Inboxes, arriving Latency frames later.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -194,7 +194,7 @@ public static class PhotonNetwork {
 		Device.Log("joined room " + name + (room.members[0] == c ? " as master" : ""));
 		foreach (var r in room.records.ToList()) Build(c, r);
 		foreach (var o in room.members.Where(o => o != c))
-			o.dev.Inbox.Add(() => {
+			Post(o, () => {
 				if (o.room != room) return;
 				Device.Log("player " + c.player.NickName + " joined");
 				o.dev.Broadcast("OnPhotonPlayerConnected", c.player);
@@ -215,7 +215,7 @@ public static class PhotonNetwork {
 		Device.Log("left room " + room.name);
 		RemoveViews(c, all);
 		foreach (var o in room.members)
-			o.dev.Inbox.Add(() => {
+			Post(o, () => {
 				if (o.room != room) return;
 				RemoveViews(o, mine);
 				Device.Log("player " + c.player.NickName + " left");
@@ -233,7 +233,7 @@ public static class PhotonNetwork {
 		var r = new Record { id = nextViewId++, prefab = prefabName, pos = position, rot = rotation, owner = c.player };
 		room.records.Add(r);
 		foreach (var o in room.members.Where(o => o != c))
-			o.dev.Inbox.Add(() => { if (o.room == room && room.records.Contains(r)) Build(o, r); });
+			Post(o, () => { if (o.room == room && room.records.Contains(r)) Build(o, r); });
 		return Build(c, r);
 	}
 
@@ -270,7 +270,7 @@ public static class PhotonNetwork {
 		if (room == null || ids.Count == 0) return;
 		room.records.RemoveAll(r => ids.Contains(r.id));
 		foreach (var o in room.members.Where(o => o != c))
-			o.dev.Inbox.Add(() => { if (o.room == room) RemoveViews(o, ids); });
+			Post(o, () => { if (o.room == room) RemoveViews(o, ids); });
 	}
 
 	// Runs on c's device (Current = c.dev).
@@ -278,10 +278,16 @@ public static class PhotonNetwork {
 		foreach (var v in c.Live().Where(v => ids.Contains(v.viewID))) UnityEngine.Object.Destroy(v.gameObject);
 	}
 
+	// What one device sends another arrives this many frames later (0.1 s), in the order it was sent.
+	const int Latency = 3;
+
+	static void Post(Client to, Action a) => Post(to.dev, a, Latency);
+	static void Post(Device d, Action a, int frames) => d.Inbox.Add(frames <= 1 ? a : () => Post(d, a, frames - 1));
+
 	internal static void Send(Client from, Client to, int viewID, string method, object[] args) {
 		if (to == from) { Call(to, viewID, method, args); return; }
 		var room = from.room;
-		to.dev.Inbox.Add(() => { if (to.room == room) Call(to, viewID, method, args); });
+		Post(to, () => { if (to.room == room) Call(to, viewID, method, args); });
 	}
 
 	static void Call(Client c, int viewID, string method, object[] args) {
@@ -327,7 +333,7 @@ public static class PhotonNetwork {
 			int id = view.viewID;
 			// A copy built this frame (from the same Inbox) skips the read: its scripts have not started yet.
 			foreach (var o in room.members.Where(o => o != c))
-				o.dev.Inbox.Add(() => {
+				Post(o, () => {
 					var copy = o.room == room ? o.Find(id) : null;
 					if (copy != null && copy.bornAt < o.dev.Time) SerializeView(copy, new PhotonStream(false, values), info);
 				});
