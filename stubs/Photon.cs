@@ -70,7 +70,6 @@ public class PhotonView : UnityEngine.MonoBehaviour {
 	public int viewID;
 	internal PhotonPlayer creator; // null for a scene view
 	internal Device device;       // the device this view lives on
-	internal float bornAt;        // device time of its Awake
 
 	// Instantiated: its creator. Scene view: the room's master, or this device's player out of a room.
 	public PhotonPlayer owner => creator ?? Home.Master;
@@ -79,7 +78,6 @@ public class PhotonView : UnityEngine.MonoBehaviour {
 
 	void Awake() {
 		device = Device.Current;
-		bornAt = device.Time;
 		var c = PhotonNetwork.ClientOf(device);
 		if (viewID == 0) {
 			if (c.sceneLoads != device.SceneLoads) { c.sceneLoads = device.SceneLoads; c.sceneIds = 0; }
@@ -331,20 +329,20 @@ public static class PhotonNetwork {
 			var info = new PhotonMessageInfo { sender = c.player };
 			if (!SerializeView(view, new PhotonStream(true, values), info) || values.Count == 0) continue;
 			int id = view.viewID;
-			// A copy built this frame (from the same Inbox) skips the read: its scripts have not started yet.
 			foreach (var o in room.members.Where(o => o != c))
 				Post(o, () => {
 					var copy = o.room == room ? o.Find(id) : null;
-					if (copy != null && copy.bornAt < o.dev.Time) SerializeView(copy, new PhotonStream(false, values), info);
+					if (copy != null) SerializeView(copy, new PhotonStream(false, values), info);
 				});
 		}
 	}
 
+	// A script that has not started yet (built this frame) is left out: it has nothing set up to write or read with.
 	static bool SerializeView(PhotonView view, PhotonStream stream, PhotonMessageInfo info) {
 		bool any = false;
 		foreach (var comp in view.gameObject.Components) {
 			var m = MethodOf(comp.GetType(), "OnPhotonSerializeView");
-			if (m == null || m.GetParameters().Length != 2) continue;
+			if (m == null || m.GetParameters().Length != 2 || comp is UnityEngine.MonoBehaviour b && !b.started) continue;
 			m.Invoke(comp, BindingFlags.DoNotWrapExceptions, null, new object[] { stream, info }, null);
 			any = true;
 		}

@@ -15,7 +15,12 @@ public abstract class Play : IDisposable
 
     protected Play() { Game = new Game(Dir, Output); }
 
-    public void Dispose() => Directory.Delete(Dir, true);
+    // no script may have thrown along the way (the engine logs what a script throws and goes on, as Unity does)
+    public void Dispose()
+    {
+        Directory.Delete(Dir, true);
+        Assert.DoesNotContain("Exception", Output.ToString());
+    }
 
     protected void Run(params string[] lines) { foreach (var line in lines) Game.Run(line); }
 
