@@ -9,7 +9,6 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
 using System.Threading.Tasks;
 
 namespace UnityEngine {
@@ -22,7 +21,6 @@ namespace UnityEngine {
 		public static readonly Dictionary<string, Func<GameObject>> Prefabs = new Dictionary<string, Func<GameObject>>();
 		public static event Action Resetting;
 		public static event Action FrameEnded; // end of each device's frame: after coroutines, before destroys and scene loads
-		public static bool Strict; // true: an exception in a script is thrown to the host instead of logged
 
 		public readonly string Name;
 		public string SceneName;
@@ -181,7 +179,6 @@ namespace UnityEngine {
 		}
 
 		internal static void Report(Exception e, string where) {
-			if (Strict) ExceptionDispatchInfo.Capture(e).Throw();
 			Log(e.GetType().Name + " in " + where + ": " + e.Message + " " + e.StackTrace?.Split('\n')[0].Trim());
 		}
 
@@ -272,7 +269,6 @@ namespace UnityEngine {
 		internal bool keep;
 		bool on = true;
 		public string tag = "Untagged";
-		public int layer;
 		public Transform transform { get; }
 		public GameObject gameObject => this;
 		static readonly Dictionary<Type, Type[]> required = new Dictionary<Type, Type[]>();
@@ -289,9 +285,8 @@ namespace UnityEngine {
 
 		public IEnumerable<Component> Components => comps;
 
-		public bool activeSelf => on;
 		public bool activeInHierarchy => on && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
-		public bool active { get => activeInHierarchy; set => SetActive(value); }
+		public bool active { set => SetActive(value); }
 		public bool GetActive() => on;
 
 		public void SetActive(bool value) {
@@ -365,10 +360,9 @@ namespace UnityEngine {
 	public class Component : Object {
 		public GameObject gameObject { get; internal set; }
 		public Transform transform => gameObject.transform;
-		public string tag { get => gameObject.tag; set => gameObject.tag = value; }
+		public string tag { get => gameObject.tag; }
 		public override string name { get => gameObject.name; set => gameObject.name = value; }
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
-		public Component GetComponent(Type type) => gameObject.GetComponent(type);
 		public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
 	}
 
@@ -408,8 +402,7 @@ namespace UnityEngine {
 		// What the world pose is relative to: the parent, but a UI root (a canvas) lies in screen pixels.
 		Transform Space => this is RectTransform && !(parentT is RectTransform) ? null : parentT;
 
-		public Vector3 localPosition { get => lp; set => lp = value; }
-		public Quaternion localRotation { get => lr; set => lr = value; }
+		public Vector3 localPosition { set => lp = value; }
 		public Vector3 localScale { get => ls; set => ls = value; }
 		public Vector3 position {
 			get => Space is null ? lp : Space.TransformPoint(lp);
@@ -422,7 +415,6 @@ namespace UnityEngine {
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public Vector3 forward => rotation * Vector3.forward;
 		public Vector3 up => rotation * Vector3.up;
-		public Vector3 right => rotation * Vector3.right;
 		Vector3 lossyScale => Space is null ? ls : Mul(Space.lossyScale, ls);
 		public Matrix4x4 localToWorldMatrix => Space is null ? Matrix4x4.TRS(lp, lr, ls) : Space.localToWorldMatrix * Matrix4x4.TRS(lp, lr, ls);
 
@@ -509,11 +501,11 @@ namespace UnityEngine {
 	}
 
 	public static class Application {
-		public static int targetFrameRate { get => Device.Now.frameRate; set => Device.Now.frameRate = value; }
+		public static int targetFrameRate { set => Device.Now.frameRate = value; }
 	}
 
 	public static class Screen {
-		public static int sleepTimeout { get => Device.Now.sleepTimeout; set => Device.Now.sleepTimeout = value; }
+		public static int sleepTimeout { set => Device.Now.sleepTimeout = value; }
 		public static int width => 1280;
 		public static int height => 720;
 	}

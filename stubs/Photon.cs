@@ -30,11 +30,9 @@ public class TypedLobby {
 // One instance per device for the whole run, handed to every device, so its team and score are seen by all.
 public class PhotonPlayer {
 	public string NickName;
-	public readonly int ID;
 	internal PunTeams.Team team;
 	internal int score;
-	internal PhotonPlayer(int id, string nickName) { ID = id; NickName = nickName; }
-	public override string ToString() => NickName;
+	internal PhotonPlayer(string nickName) { NickName = nickName; }
 }
 
 public class PunTeams {
@@ -51,16 +49,13 @@ public static class ScoreExtensions {
 	public static void SetScore(this PhotonPlayer player, int score) => player.score = score;
 }
 
-public struct PhotonMessageInfo {
-	public PhotonPlayer sender;
-}
+public struct PhotonMessageInfo { }
 
 // Writing: collects what SendNext gives. Reading: hands the same values back in order.
 public class PhotonStream {
 	readonly List<object> values;
 	int next;
 	public readonly bool isWriting;
-	public bool isReading => !isWriting;
 	internal PhotonStream(bool writing, List<object> values) { isWriting = writing; this.values = values; }
 	public void SendNext(object value) { if (isWriting) values.Add(value); }
 	public object ReceiveNext() => next < values.Count ? values[next++] : null;
@@ -132,16 +127,16 @@ public static class PhotonNetwork {
 	static readonly Dictionary<Device, Client> clients = new Dictionary<Device, Client>();
 	static readonly Dictionary<string, Room> rooms = new Dictionary<string, Room>();
 	static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
-	static int nextViewId = 1000, nextPlayerId = 1;
+	static int nextViewId = 1000;
 
 	static PhotonNetwork() {
-		Device.Resetting += () => { clients.Clear(); rooms.Clear(); nextViewId = 1000; nextPlayerId = 1; };
+		Device.Resetting += () => { clients.Clear(); rooms.Clear(); nextViewId = 1000; };
 		Device.FrameEnded += Serialize;
 	}
 
 	internal static Client ClientOf(Device d) {
 		if (!clients.TryGetValue(d, out var c))
-			clients[d] = c = new Client { dev = d, player = new PhotonPlayer(nextPlayerId++, d.Name) };
+			clients[d] = c = new Client { dev = d, player = new PhotonPlayer(d.Name) };
 		return c;
 	}
 
@@ -149,7 +144,6 @@ public static class PhotonNetwork {
 
 	public static PhotonPlayer player => Me.player;
 	public static bool connected => Me.connected;
-	public static bool inRoom => Me.room != null;
 	public static bool isMasterClient => Me.room != null && Me.room.members[0] == Me;
 	public static int countOfPlayers => clients.Values.Count(c => c.connected);
 	public static PhotonPlayer[] playerList => Me.room?.members.Select(c => c.player).ToArray() ?? new[] { Me.player };
@@ -184,7 +178,6 @@ public static class PhotonNetwork {
 			rooms[name] = room = new Room { name = name, maxPlayers = options.MaxPlayers };
 		if (room.maxPlayers > 0 && room.members.Count >= room.maxPlayers) {
 			Device.Log("room " + name + " is full");
-			c.dev.Broadcast("OnPhotonJoinRoomFailed");
 			return;
 		}
 		room.members.Add(c);
@@ -326,7 +319,7 @@ public static class PhotonNetwork {
 		foreach (var view in c.Live()) {
 			if (view == null || !view.isMine || !view.gameObject.activeInHierarchy) continue;
 			var values = new List<object>();
-			var info = new PhotonMessageInfo { sender = c.player };
+			var info = new PhotonMessageInfo();
 			if (!SerializeView(view, new PhotonStream(true, values), info) || values.Count == 0) continue;
 			int id = view.viewID;
 			foreach (var o in room.members.Where(o => o != c))

@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         public Vector3 center, extents;
         public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
-        public Vector3 size => extents * 2;
         public Vector3 min => center - extents;
         public Vector3 max => center + extents;
         public bool Contains(Vector3 p) =>
@@ -47,22 +46,20 @@ namespace UnityEngine
     public abstract class Collider : Component
     {
         public bool isTrigger;
-        public bool enabled = true;
         /// <summary>False when the collider has no shape (e.g. a mesh collider without a mesh).</summary>
         internal abstract bool TryGetBounds(out Bounds b);
-        public Bounds bounds { get { TryGetBounds(out var b); return b; } }
     }
 
     /// <summary>A box in the object's space; seen by ray casts as the world axis-aligned box around it.</summary>
     public class BoxCollider : Collider
     {
-        public Vector3 center = Vector3.zero, size = Vector3.one;
+        public Vector3 size = Vector3.one;
         internal override bool TryGetBounds(out Bounds b)
         {
             Vector3 e = size * 0.5f;
             var corners = new List<Vector3>(8);
             for (int i = 0; i < 8; i++)
-                corners.Add(transform.TransformPoint(center + new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z)));
+                corners.Add(transform.TransformPoint(new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z)));
             b = Bounds.Around(corners);
             return true;
         }
@@ -83,24 +80,15 @@ namespace UnityEngine
     public static class Physics
     {
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
-        // pairs given to IgnoreCollision (kept both ways); nothing here collides bodies, so it is only a record
-        static readonly Dictionary<Collider, HashSet<Collider>> ignored = new(ReferenceEqualityComparer.Instance);
+        // pairs given to IgnoreCollision: a ray starting inside one of them passes through the other
+        static readonly HashSet<(Collider, Collider)> ignored = new();
         static Physics() { Device.Resetting += () => ignored.Clear(); }
 
-        public static void IgnoreCollision(Collider a, Collider b, bool ignore = true)
+        public static void IgnoreCollision(Collider a, Collider b)
         {
-            if ((object)a == null || (object)b == null) return;
-            if (ignored.Count > 100) // forget destroyed colliders
-                foreach (var k in ignored.Keys.ToList())
-                    if (k == null) ignored.Remove(k); else ignored[k].RemoveWhere(c => c == null);
-            foreach (var (p, q) in new[] { (a, b), (b, a) })
-            {
-                if (!ignored.TryGetValue(p, out var set)) ignored[p] = set = new HashSet<Collider>(ReferenceEqualityComparer.Instance);
-                if (ignore) set.Add(q); else set.Remove(q);
-            }
+            ignored.RemoveWhere(p => p.Item1 == null || p.Item2 == null);
+            if (a != null && b != null) { ignored.Add((a, b)); ignored.Add((b, a)); }
         }
-        public static bool GetIgnoreCollision(Collider a, Collider b) =>
-            (object)a != null && ignored.TryGetValue(a, out var set) && set.Contains(b);
 
         static IEnumerable<T> Live<T>() where T : Component =>
             Device.Current == null ? Enumerable.Empty<T>() :
@@ -115,9 +103,10 @@ namespace UnityEngine
             hit = default;
             if (ray.direction == Vector3.zero) return false;
             Collider best = null; float bestT = float.PositiveInfinity;
+            var inside = Live<Collider>().Where(c => c.TryGetBounds(out var b) && b.Contains(ray.origin)).ToList();
             foreach (var c in Live<Collider>())
             {
-                if (!c.enabled || c.isTrigger || !c.TryGetBounds(out var b) || b.Contains(ray.origin)) continue;
+                if (c.isTrigger || !c.TryGetBounds(out var b) || b.Contains(ray.origin) || inside.Any(i => ignored.Contains((i, c)))) continue;
                 if (b.Enter(ray.origin, ray.direction, maxDistance, out float t) && t < bestT) { best = c; bestT = t; }
             }
             if (best == null) return false;
@@ -127,7 +116,7 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>One step for every active, non-kinematic Rigidbody of the current device (the host calls it after FixedUpdate).</summary>
+        /// <summary>One step for every active Rigidbody of the current device (the host calls it after FixedUpdate).</summary>
         internal static void Step(float dt)
         {
             foreach (var rb in Live<Rigidbody>()) rb.Integrate(dt);
@@ -142,14 +131,12 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public float mass = 1, drag = 0, angularDrag = 0.05f;
-        public bool useGravity = true, isKinematic;
         public Vector3 velocity, angularVelocity;
         Vector3 force, torque;
 
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
         public void AddForce(Vector3 f) => force += f;
-        public void AddTorque(Vector3 t) => torque += t;
         public void AddRelativeTorque(Vector3 t) => torque += transform.rotation * t;
         public void AddForceAtPosition(Vector3 f, Vector3 pos) { force += f; torque += Vector3.Cross(pos - transform.position, f); }
 
@@ -157,9 +144,8 @@ namespace UnityEngine
         {
             Vector3 f = force, tq = torque;
             force = torque = Vector3.zero;
-            if (isKinematic) return;
             float m = mass > 0 ? mass : 1;
-            velocity += (f / m + (useGravity ? Physics.gravity : Vector3.zero)) * dt;
+            velocity += (f / m + Physics.gravity) * dt;
             velocity *= 1 / (1 + drag * dt);
             angularVelocity += tq / m * dt;
             angularVelocity *= 1 / (1 + angularDrag * dt);

@@ -27,10 +27,7 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public float volume = 1, pitch = 1;
-        /// <summary>The clip last given to PlayOneShot, and how many one-shots were played.</summary>
-        public AudioClip lastClip { get; private set; }
-        public int oneShots { get; private set; }
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1) { lastClip = clip; oneShots++; }
+        public void PlayOneShot(AudioClip clip) { }
     }
 
     public class Material : Object
@@ -46,24 +43,19 @@ namespace UnityEngine
     public class Mesh : Object
     {
         Vector3[] verts = Array.Empty<Vector3>();
-        int[] tris = Array.Empty<int>();
         public Mesh() { name = ""; }
         /// <summary>Copies in and out, as the engine's mesh does.</summary>
         public Vector3[] vertices { get => (Vector3[])verts.Clone(); set => verts = (Vector3[])(value ?? Array.Empty<Vector3>()).Clone(); }
-        public int[] triangles { get => (int[])tris.Clone(); set => tris = (int[])(value ?? Array.Empty<int>()).Clone(); }
-        public int vertexCount => verts.Length;
-        /// <summary>Replaces this mesh with all the instances' vertices (moved by each instance's matrix) and triangles.</summary>
+        /// <summary>Replaces this mesh with all the instances' vertices (moved by each instance's matrix).</summary>
         public void CombineMeshes(CombineInstance[] combine)
         {
-            var v = new List<Vector3>(); var t = new List<int>();
+            var v = new List<Vector3>();
             foreach (var c in combine)
             {
                 if (c.mesh == null) continue;
-                int start = v.Count;
                 v.AddRange(c.mesh.verts.Select(p => c.transform.MultiplyPoint3x4(p)));
-                t.AddRange(c.mesh.tris.Select(i => i + start));
             }
-            verts = v.ToArray(); tris = t.ToArray();
+            verts = v.ToArray();
         }
     }
 
@@ -82,9 +74,7 @@ namespace UnityEngine
 
     public class AnimationState
     {
-        public readonly string name;
         public float speed = 1;
-        public AnimationState(string name) { this.name = name; }
     }
 
     /// <summary>Keeps a state (with its speed) per name and which one is playing.</summary>
@@ -92,9 +82,8 @@ namespace UnityEngine
     {
         readonly Dictionary<string, AnimationState> states = new();
         string playing;
-        public AnimationState this[string name] => states.TryGetValue(name, out var s) ? s : states[name] = new AnimationState(name);
+        public AnimationState this[string name] => states.TryGetValue(name, out var s) ? s : states[name] = new AnimationState();
         public bool Play(string name) { _ = this[name]; playing = name; return true; }
-        public bool isPlaying => playing != null;
         public bool IsPlaying(string name) => playing == name;
     }
 
@@ -112,13 +101,13 @@ namespace UnityEngine
         {
             readonly ParticleSystem ps;
             internal ShapeModule(ParticleSystem ps) { this.ps = ps; }
-            public float angle { get => ps.shapeAngle; set => ps.shapeAngle = value; }
+            public float angle { set => ps.shapeAngle = value; }
         }
         public struct MainModule
         {
             readonly ParticleSystem ps;
             internal MainModule(ParticleSystem ps) { this.ps = ps; }
-            public ParticleSystemSimulationSpace simulationSpace { get => ps.space; set => ps.space = value; }
+            public ParticleSystemSimulationSpace simulationSpace { set => ps.space = value; }
         }
     }
 

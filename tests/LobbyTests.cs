@@ -211,4 +211,36 @@ public class LobbyTests : Play
         Assert.True(Shown("Tank1"));
         Assert.Equal("Skin4", Material("Tank1/Mesh/Body"));
     }
+
+    [Fact]
+    public void EveryBuyScreenOpensTheStoreWhenTheBalanceIsShort()
+    {
+        Saves("alice", "Money=400", "Osleurium=1");
+        Run("device alice", "wait 0.1");
+        foreach (var (pick, buy) in new[] { ("SetSkin 2", "buySkinPanel PurchaseSkin"), ("SetEmblem 1", "buyEmblemPanel PurchaseEmblem"),
+            ("SetPerk 1", "buyPerkPanel PurchasePerk"), ("SetBoost 2", "buyBoostPanel PurchaseBoost") })
+        {
+            Run("Canvas/customizePanel " + pick, "Canvas/" + buy);
+            Assert.True(Shown("Canvas/iapPanel"), buy);
+            Run("Menu GoBackButton");
+        }
+        Assert.Equal((400, 1, 0, 0, 0), (Data.GetMoney(), Data.GetOsleurium(), Data.GetCurrentSkin(), Data.GetCurrentEmblem(), Data.GetCurrentPerk()));
+        Assert.Equal((0, 1), (Data.GetEmblem(1), Data.GetUpgrade(0, 2)));
+    }
+
+    [Fact]
+    public void SkinsAndPerksBoughtWithinSixHoursAreEquippedAndOlderOnesMustBeBoughtAgain()
+    {
+        Saves("alice", "Skin1=" + HoursAgo(5), "Current Skin=1", "Skin2=" + HoursAgo(7), "Perk1=" + HoursAgo(5), "Perk2=" + HoursAgo(7));
+        Run("device alice", "wait 0.1");
+        Assert.Equal("Skin1", Material("Tank0/Mesh/Body"));
+        Run("Canvas/customizePanel SetSkin 2");
+        Assert.True(Shown("Canvas/buySkinPanel"));
+        Assert.Equal(1, Data.GetCurrentSkin());
+        Run("Canvas/customizePanel SetPerk 2");
+        Assert.True(Shown("Canvas/buyPerkPanel"));
+        Run("Canvas/customizePanel SetPerk 1");
+        Assert.False(Shown("Canvas/buyPerkPanel"));
+        Assert.Equal(1, Data.GetCurrentPerk());
+    }
 }

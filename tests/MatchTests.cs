@@ -218,4 +218,36 @@ public class MatchTests : Play
         Assert.NotNull(props.GetComponent<MeshCollider>());
         Assert.False(Shown("Props/Rock0") || Shown("Props/Rock1"));
     }
+
+    [Fact]
+    public void TeamsAlternateAndEachNewTankTakesAFreeSpawnPoint()
+    {
+        StartMatch();
+        Run("device carol", "Menu Battle", "wait 2");
+        Assert.Equal(PunTeams.Team.red, On(() => PhotonNetwork.player.GetTeam()));
+        Assert.Equal((2, 1), (Manager("alice").currentAlphaPlayers, Manager("alice").currentOmegaPlayers));
+        var spots = new[] { "alice", "bob", "carol" }.Select(p => Where("carol", p)).Select(v => (Mathf.Round(v.x), Mathf.Round(v.z)));
+        Assert.Equal(3, spots.Distinct().Count());
+    }
+
+    [Fact]
+    public void RespawnTakesTheFirstFreeSpawnPointAndNoneInTheLastTenSeconds()
+    {
+        Saves("bob", "Osleurium=1");
+        StartMatch();
+        Run("drag " + Stick + " 150 250", "wait 2", "release " + Stick);   // alice leaves spawn point 0
+        AliceKillsBob();
+        Run("device bob");
+        Assert.True(Shown("Network Manager/Canvas/respawnOsleriumButton"));
+        Run("Network Manager RespawnOslerium", "wait 0.5");
+        Assert.True(Vector3.Distance(Where("bob", "bob"), new Vector3(0, 1.5f, -40)) < 3);
+        Assert.Equal(-1, Manager("bob").currentOsleurium);
+
+        Restart();
+        StartMatch();
+        Manager("alice").currentTime = 15;
+        AliceKillsBob();
+        Run("device bob", "Network Manager RespawnAd", "wait 1");
+        Assert.Null(TankOf("bob", "bob"));
+    }
 }
