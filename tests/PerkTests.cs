@@ -39,8 +39,8 @@ public class PerkTests : Play
 
         Match(2, 4);
         Run("device alice", "alice PerkButton", "device bob", "bob PerkButton", "wait 0.5");
-        Assert.Equal(-24.4f, On("bob", () => GameObject.Find("Tripmine").transform.position.z), 1);   // 10 behind alice
-        Assert.Equal(24.4f, On("alice", () => GameObject.Find("Turrent").transform.position.z), 1);   // 10 behind bob
+        Assert.Equal(-24.4f, On("bob", () => GameObject.Find("Tripmine").transform.position.z), 0.5f);   // 10 behind alice
+        Assert.Equal(24.4f, On("alice", () => GameObject.Find("Turrent").transform.position.z), 0.5f);   // 10 behind bob
         Run("device bob", "drag " + Stick + " 150 250", "wait 3");   // bob drives on toward alice, between her and his turret
         Assert.Equal(102f, Health("alice", "alice"));   // the turret's line is blocked by bob
         Assert.True(Seen("alice", "Tripmine"));

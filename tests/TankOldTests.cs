@@ -47,13 +47,13 @@ public class TankOldTests : Play
         Saves("alice", "Email=alice.mail");
         Run("device alice", "Menu Battle", "wait 1");
         var d = Game.Current; d.Build(() => Prefab(url));
-        System.Threading.SpinWait.SpinUntil(() => { Device.FrameAll(); return Output.ToString().Contains("Got Data."); }, 5000);
+        Assert.True(System.Threading.SpinWait.SpinUntil(() => { Device.FrameAll(); return Output.ToString().Contains("Got Data."); }, 5000));
         http.Stop();
         Assert.Equal(("Email=alice.mail", 120f, 120f, 15, 1f), (posted, t.maxHealth, t.health, t.damage, t.missleTime));
 
         for (int i = 0; i < 30; i++) { d.Axes["Vertical"] = 1; Device.FrameAll(); }   // 1 s of the up key
         Assert.InRange(t.transform.position.z, 2, 5);
-        Assert.InRange(t.transform.position.y, 1.5f, 2.5f);   // hovering
+        Assert.InRange(t.transform.position.y, 1.5f, 2.5f);
         Assert.Equal(2, t.GetComponentsInChildren<Animation>().Count(a => a.IsPlaying("Forward")));
     }
 }
