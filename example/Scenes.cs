@@ -208,7 +208,7 @@ public static class Scenes
         Art(Go(Go(root, "Mesh"), "Body"), "Skin0");
         At(Art(Go(root, "Emblem"), "Emblem0"), 0, 0.8f, 0);
 
-        // the tank's camera and its HUD (TankCamera unparents it at Start)
+        // the tank's camera and its HUD (Tank.Start unparents it)
         var cam = Tag(At(Go(root, "Camera", typeof(Camera), typeof(AudioListener), typeof(TankCamera)), 0, 4.7f, -9.35f), "Camera");
         var canvas = Ui(cam, "Canvas");
         var top = Ui(canvas, "TopPanel");
