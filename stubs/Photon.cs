@@ -197,9 +197,8 @@ public static class PhotonNetwork {
 	static void Leave(Client c) {
 		var room = c.room;
 		if (room == null) return;
-		var mine = room.records.Where(r => r.owner == c.player).Select(r => r.id).ToHashSet();
 		var all = room.records.Select(r => r.id).ToHashSet();
-		room.records.RemoveAll(r => mine.Contains(r.id));
+		RemoveEverywhere(c, room.records.Where(r => r.owner == c.player).Select(r => r.id).ToHashSet());
 		room.members.Remove(c);
 		c.room = null;
 		if (room.members.Count == 0) rooms.Remove(room.name);
@@ -208,7 +207,6 @@ public static class PhotonNetwork {
 		foreach (var o in room.members)
 			Post(o, () => {
 				if (o.room != room) return;
-				RemoveViews(o, mine);
 				Device.Log("player " + c.player.NickName + " left");
 				o.dev.Broadcast("OnPhotonPlayerDisconnected", c.player);
 			});

@@ -103,10 +103,12 @@ namespace UnityEngine
             hit = default;
             if (ray.direction == Vector3.zero) return false;
             Collider best = null; float bestT = float.PositiveInfinity;
-            var inside = Live<Collider>().Where(c => c.TryGetBounds(out var b) && b.Contains(ray.origin)).ToList();
-            foreach (var c in Live<Collider>())
+            var boxes = new List<(Collider c, Bounds b)>();
+            foreach (var c in Live<Collider>()) if (c.TryGetBounds(out var b)) boxes.Add((c, b));
+            var inside = boxes.Where(x => x.b.Contains(ray.origin)).Select(x => x.c).ToList();
+            foreach (var (c, b) in boxes)
             {
-                if (c.isTrigger || !c.TryGetBounds(out var b) || b.Contains(ray.origin) || inside.Any(i => ignored.Contains((i, c)))) continue;
+                if (c.isTrigger || b.Contains(ray.origin) || inside.Any(i => ignored.Contains((i, c)))) continue;
                 if (b.Enter(ray.origin, ray.direction, maxDistance, out float t) && t < bestT) { best = c; bestT = t; }
             }
             if (best == null) return false;
