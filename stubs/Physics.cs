@@ -41,6 +41,8 @@ namespace UnityEngine
             t = t0;
             return t0 <= t1;
         }
+        internal bool Intersects(Bounds o) =>
+            min.x < o.max.x && o.min.x < max.x && min.y < o.max.y && o.min.y < max.y && min.z < o.max.z && o.min.z < max.z;
     }
 
     public abstract class Collider : Component
@@ -112,16 +114,34 @@ namespace UnityEngine
                 if (b.Enter(ray.origin, ray.direction, maxDistance, out float t) && t < bestT) { best = c; bestT = t; }
             }
             if (best == null) return false;
-            Rigidbody rb = null;
-            for (var tr = best.transform; tr != null && rb == null; tr = tr.parent) rb = tr.GetComponent<Rigidbody>();
-            hit = new RaycastHit { collider = best, rigidbody = rb, distance = bestT, point = ray.GetPoint(bestT) };
+            hit = new RaycastHit { collider = best, rigidbody = BodyOf(best), distance = bestT, point = ray.GetPoint(bestT) };
             return true;
         }
 
-        /// <summary>One step for every active Rigidbody of the current device (the host calls it after FixedUpdate).</summary>
+        static Rigidbody BodyOf(Collider c)
+        {
+            Rigidbody rb = null;
+            for (var tr = c.transform; tr != null && rb == null; tr = tr.parent) rb = tr.GetComponent<Rigidbody>();
+            return rb;
+        }
+
+        /// <summary>
+        /// One step for every active Rigidbody of the current device (the host calls it after FixedUpdate).
+        /// The only contact: a body's collider sunk into a collider with no Rigidbody (the ground) is put back
+        /// on top of it and loses its downward speed. Bodies pass through each other.
+        /// </summary>
         internal static void Step(float dt)
         {
-            foreach (var rb in Live<Rigidbody>()) rb.Integrate(dt);
+            var bodies = Live<Rigidbody>();
+            foreach (var rb in bodies) rb.Integrate(dt);
+            var solid = Live<Collider>().Where(c => !c.isTrigger && BodyOf(c) == null).ToList();
+            foreach (var rb in bodies)
+                foreach (var g in solid)
+                    if (rb.GetComponent<Collider>() is Collider c && !c.isTrigger && c.TryGetBounds(out var b) && g.TryGetBounds(out var gb) && b.Intersects(gb))
+                    {
+                        rb.transform.position += new Vector3(0, gb.max.y - b.min.y, 0);
+                        rb.velocity.y = MathF.Max(rb.velocity.y, 0);
+                    }
         }
     }
 

@@ -58,6 +58,11 @@ public class MatchTests : Play
         Run("alice PauseButton", "alice SettingsButton", "drag Camera/Canvas/SettingsPanel/GraphicsPanel1/Viewport/Content/sensitivityText/Slider 550 240", "alice ChangeSensitivity");
         Assert.Equal(1.5f, TankOf("alice", "alice").sensitivity, 3);
         Assert.Equal(1f, On(() => PlayerPrefs.GetFloat("Sensitivity")));
+        // a full turn at top sensitivity lowers the hover force below the tank's weight: it rests on the ground
+        Run("alice SettingsButton", "alice PauseButton", "drag " + Stick + " 250 150", "wait 2");
+        Assert.True(Where("alice", "alice").y >= 0.7f, "sank to " + Where("alice", "alice"));
+        Run("release " + Stick, "wait 4");
+        Assert.InRange(Where("alice", "alice").y, 1.5f, 3);
     }
 
     [Fact]
