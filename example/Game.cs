@@ -1,5 +1,5 @@
 // The host's input side: starts devices and turns typed lines into the taps, drags, touches and OS events
-// a player's phone would deliver (see plan.md, "Typed commands"). Tests drive the game through it too.
+// a player's phone would deliver (see the table of typed lines in README.md). Tests drive the game through it too.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

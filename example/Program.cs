@@ -1,4 +1,4 @@
-// The start: reads typed lines (plan.md, "Typed commands") from standard input and runs them.
+// The start: reads typed lines (the table in README.md) from standard input and runs them.
 // Saved data (each device's "<name>.prefs") goes to the folder named by HOVERTANKS_SAVES, else the current folder.
 using System;
 

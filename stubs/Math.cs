@@ -215,6 +215,7 @@ namespace UnityEngine
         static System.Random rng = new System.Random();
         /// <summary>min inclusive, max exclusive (min if max &lt;= min).</summary>
         public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
+        public static void InitState(int seed) => rng = new System.Random(seed);
     }
 
     public struct Color

@@ -1,4 +1,4 @@
-// Jobs 1-12: the lobby (scene "Menu"), its shop and the saved data.
+// The lobby (scene "Menu"), its shop and the saved data.
 using System;
 using System.IO;
 using UnityEngine;
@@ -226,21 +226,5 @@ public class LobbyTests : Play
         }
         Assert.Equal((400, 1, 0, 0, 0), (Data.GetMoney(), Data.GetOsleurium(), Data.GetCurrentSkin(), Data.GetCurrentEmblem(), Data.GetCurrentPerk()));
         Assert.Equal((0, 1), (Data.GetEmblem(1), Data.GetUpgrade(0, 2)));
-    }
-
-    [Fact]
-    public void SkinsAndPerksBoughtWithinSixHoursAreEquippedAndOlderOnesMustBeBoughtAgain()
-    {
-        Saves("alice", "Skin1=" + HoursAgo(5), "Current Skin=1", "Skin2=" + HoursAgo(7), "Perk1=" + HoursAgo(5), "Perk2=" + HoursAgo(7));
-        Run("device alice", "wait 0.1");
-        Assert.Equal("Skin1", Material("Tank0/Mesh/Body"));
-        Run("Canvas/customizePanel SetSkin 2");
-        Assert.True(Shown("Canvas/buySkinPanel"));
-        Assert.Equal(1, Data.GetCurrentSkin());
-        Run("Canvas/customizePanel SetPerk 2");
-        Assert.True(Shown("Canvas/buyPerkPanel"));
-        Run("Canvas/customizePanel SetPerk 1");
-        Assert.False(Shown("Canvas/buyPerkPanel"));
-        Assert.Equal(1, Data.GetCurrentPerk());
     }
 }

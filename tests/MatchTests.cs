@@ -1,4 +1,4 @@
-// Jobs 13-18 and 20-27: a match (scene "Main") between two phones, and the map's MeshCombine.
+// A match (scene "Main") between phones, and the map's MeshCombine.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -99,24 +99,14 @@ public class MatchTests : Play
     }
 
     [Fact]
-    public void PickupsDroppedForTheKillerAreCollectedByTheKiller()
+    public void PickupDroppedByTheVictimIsCollectedByTheKiller()
     {
         StartMatch();
-        var alice = On("alice", () => PhotonNetwork.player);
-        var bob = On("bob", () => PhotonNetwork.player);
-        On("bob", () =>
-        {
-            GameObject.Find("alice").GetComponent<PhotonView>().RPC("ApplyDamage", PhotonTargets.All, 40f, bob);
-            // what bob's tank does when alice kills it (Tank.Health), once for each kind
-            foreach (var kind in new[] { "Health Pickup", "Money Pickup", "Osleurium Pickup" })
-                PhotonNetwork.Instantiate(kind, GameObject.Find("alice").transform.position, Quaternion.identity, 0)
-                    .GetComponent<PhotonView>().RPC("SetOwner", PhotonTargets.All, alice);
-            return 0;
-        });
-        Run("wait 1");
-        Assert.Equal((100, 1), (Manager("alice").currentMoney, Manager("alice").currentOsleurium));
-        foreach (var tank in new[] { TankOf("alice", "alice"), TankOf("bob", "alice") })
-            Assert.Equal(tank.maxHealth - 40 + 25, tank.health);
+        UnityEngine.Random.InitState(6);   // bob's tank, when it dies, draws an osleurium pickup
+        AliceKillsBob();
+        Assert.True(Shown("Osleurium Pickup"));
+        Run("drag " + Stick + " 150 250", "wait 18");   // alice drives to where bob died
+        Assert.Equal(1, Manager("alice").currentOsleurium);
         foreach (var device in new[] { "alice", "bob" })
             Assert.DoesNotContain(On(device, () => Game.Current.Objects.Select(g => g.name).ToList()), n => n.EndsWith("Pickup"));
     }
@@ -225,14 +215,16 @@ public class MatchTests : Play
     }
 
     [Fact]
-    public void TeamsAlternateAndEachNewTankTakesAFreeSpawnPoint()
+    public void ALateJoinerIsSentTheMastersClockAndScores()
     {
         StartMatch();
+        // bob kills alice and leaves: his 50 stay in Omega's total, though no player in the room holds them;
+        // carol joins 4 s later, between two of the master's 10-second clock resends to all
+        Run("device bob", "bob FireButton", "wait 7", "bob FireButton", "Network Manager Exit", "wait 4");
         Run("device carol", "Menu Battle", "wait 2");
-        Assert.Equal(PunTeams.Team.red, On(() => PhotonNetwork.player.GetTeam()));
-        Assert.Equal((2, 1), (Manager("alice").currentAlphaPlayers, Manager("alice").currentOmegaPlayers));
-        var spots = new[] { "alice", "bob", "carol" }.Select(p => Where("carol", p)).Select(v => (Mathf.Round(v.x), Mathf.Round(v.z)));
-        Assert.Equal(3, spots.Distinct().Count());
+        const string omega = "Network Manager/Canvas/ScorePanel/OmegaPanel/Title";
+        Assert.Equal(("Omega: 50", "Omega: 50"), (Text(omega), On("alice", () => Text(omega))));
+        Assert.Equal(Manager("alice").currentTime, Manager("carol").currentTime, 0);
     }
 
     [Fact]

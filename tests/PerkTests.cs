@@ -1,4 +1,4 @@
-// Job 19: perks in the match: force field (1), trip mine (2), heat missile (3), turret (4).
+// Perks in the match: force field (1), trip mine (2), heat missile (3), turret (4).
 using System;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Job 28: TankOld, which nothing spawns, built as a prefab holds it.
+// TankOld, which nothing spawns, built as a prefab holds it.
 using System;
 using System.Linq;
 using System.Net;
