@@ -105,8 +105,7 @@ namespace UnityEngine
             hit = default;
             if (ray.direction == Vector3.zero) return false;
             Collider best = null; float bestT = float.PositiveInfinity;
-            var boxes = new List<(Collider c, Bounds b)>();
-            foreach (var c in Live<Collider>()) if (c.TryGetBounds(out var b)) boxes.Add((c, b));
+            var boxes = Boxes();
             var inside = boxes.Where(x => x.b.Contains(ray.origin)).Select(x => x.c).ToList();
             foreach (var (c, b) in boxes)
             {
@@ -116,6 +115,14 @@ namespace UnityEngine
             if (best == null) return false;
             hit = new RaycastHit { collider = best, rigidbody = BodyOf(best), distance = bestT, point = ray.GetPoint(bestT) };
             return true;
+        }
+
+        // each active collider with a shape, and its world box
+        static List<(Collider c, Bounds b)> Boxes()
+        {
+            var boxes = new List<(Collider c, Bounds b)>();
+            foreach (var c in Live<Collider>()) if (c.TryGetBounds(out var b)) boxes.Add((c, b));
+            return boxes;
         }
 
         static Rigidbody BodyOf(Collider c)
@@ -134,14 +141,18 @@ namespace UnityEngine
         {
             var bodies = Live<Rigidbody>();
             foreach (var rb in bodies) rb.Integrate(dt);
-            var solid = Live<Collider>().Where(c => !c.isTrigger && BodyOf(c) == null).ToList();
+            var solid = Boxes().Where(x => !x.c.isTrigger && BodyOf(x.c) == null).Select(x => x.b).ToList();
             foreach (var rb in bodies)
-                foreach (var g in solid)
-                    if (rb.GetComponent<Collider>() is Collider c && !c.isTrigger && c.TryGetBounds(out var b) && g.TryGetBounds(out var gb) && b.Intersects(gb))
+            {
+                var c = rb.GetComponent<Collider>();
+                if (c == null || c.isTrigger) continue;
+                foreach (var gb in solid)
+                    if (c.TryGetBounds(out var b) && b.Intersects(gb))
                     {
                         rb.transform.position += new Vector3(0, gb.max.y - b.min.y, 0);
                         rb.velocity.y = MathF.Max(rb.velocity.y, 0);
                     }
+            }
         }
     }
 

@@ -60,7 +60,8 @@ public class MatchTests : Play
         Assert.Equal(1f, On(() => PlayerPrefs.GetFloat("Sensitivity")));
         // a full turn at top sensitivity lowers the hover force below the tank's weight: it rests on the ground
         Run("alice SettingsButton", "alice PauseButton", "drag " + Stick + " 250 150", "wait 2");
-        Assert.True(Where("alice", "alice").y >= 0.7f, "sank to " + Where("alice", "alice"));
+        var turning = Where("alice", "alice");
+        Assert.True(turning.y >= 0.7f, "sank to " + turning);
         Run("release " + Stick, "wait 4");
         Assert.InRange(Where("alice", "alice").y, 1.5f, 3);
     }
