@@ -51,8 +51,7 @@ public class BuyBoost : MonoBehaviour {
 	private AudioSource audioSource;
 
 	/// <summary>
-	/// Reads the balance and draws the stat bars once on wake. Tanks other than 0, 1 and 2 leave
-	/// the bars and numbers as set in the scene.
+	/// Reads the balance and draws the stat bars once on wake. Tank 3 shares tank 0's bases.
 	/// </summary>
 	void Awake()
 	{
@@ -61,7 +60,7 @@ public class BuyBoost : MonoBehaviour {
 		dataNode = GameObject.FindGameObjectWithTag ("dataNode").GetComponent<DataNode>();
 		money = dataNode.GetMoney ();
 
-		if (dataNode.GetCurrentTank () == 0) {
+		if (dataNode.GetCurrentTank () == 0 || dataNode.GetCurrentTank () == 3) {
 			// Each bar's width is (base + upgrade level) / 100. Tank 0 has base 50 on every stat,
 			// so level 3 armor gives a scale of 0.53.
 			armorBar.localScale = new Vector3 (1f * ((50f + dataNode.GetUpgrade (dataNode.GetCurrentTank (), 0))/100f), 1f);
@@ -148,7 +147,7 @@ public class BuyBoost : MonoBehaviour {
 
 			// Redraws the bars with the same per-tank bases as Awake. Any change to a base must be
 			// made in both places.
-			if (dataNode.GetCurrentTank () == 0) {
+			if (dataNode.GetCurrentTank () == 0 || dataNode.GetCurrentTank () == 3) {
 				armorBar.localScale = new Vector3 (1f * ((50f + dataNode.GetUpgrade (dataNode.GetCurrentTank (), 0))/100f), 1f);
 				speedBar.localScale = new Vector3 (1f * ((50f + dataNode.GetUpgrade (dataNode.GetCurrentTank (), 1))/100f), 1f);
 				reloadBar.localScale = new Vector3 (1f * ((50f + dataNode.GetUpgrade (dataNode.GetCurrentTank (), 2))/100f), 1f);

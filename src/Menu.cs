@@ -55,16 +55,15 @@ public class Menu : Photon.MonoBehaviour {
 
 		//Setting up the fog distance based on the last fog saved.
 		terrain = GameObject.Find("Terrain").GetComponent<Terrain>();
-		// Only values from 150 to 1000 count as a saved fog distance, but both branches apply the
-		// same offsets, so any value is used. A saved 400 gives fog from 300 to 350; an unset key
-		// reads as 0 and gives -100 to -50.
+		// Only values from 150 to 1000 count as a saved fog distance. A saved 400 gives fog from 300
+		// to 350; an unset key or a value outside the range uses the farthest, 1000.
 		if(PlayerPrefs.GetFloat("Fog Distance") >= 150 && PlayerPrefs.GetFloat("Fog Distance") <= 1000) {
 			RenderSettings.fogEndDistance = PlayerPrefs.GetFloat("Fog Distance")-50;
 			RenderSettings.fogStartDistance = PlayerPrefs.GetFloat("Fog Distance")-100;
 		}
 		else {
-			RenderSettings.fogEndDistance = PlayerPrefs.GetFloat("Fog Distance")-50;
-			RenderSettings.fogStartDistance = PlayerPrefs.GetFloat("Fog Distance")-100;
+			RenderSettings.fogEndDistance = 1000-50;
+			RenderSettings.fogStartDistance = 1000-100;
 		}
 		//Setting the anti-aliasing and graphics quality.
 		QualitySettings.antiAliasing = PlayerPrefs.GetInt("Anti Aliasing");

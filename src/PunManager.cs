@@ -274,7 +274,7 @@ public class PUNManager : Photon.MonoBehaviour {
 		}
 
 		//Displaying the time
-		timeText.text = Mathf.Floor(currentTime/60) + ":" + (currentTime%60).ToString("00");
+		timeText.text = Mathf.Floor(currentTime/60) + ":" + Mathf.Floor(currentTime%60).ToString("00");
 
 		//Counting 15 seconds to respawn.
 		if(respawn) {
@@ -287,6 +287,9 @@ public class PUNManager : Photon.MonoBehaviour {
 
 				//Disable respawning
 				respawn = false;
+				respawnText.SetActive(false);
+				respawnOsleriumButton.SetActive(false);
+				respawnAdButton.SetActive(false);
 
 				//Clears the tankCreated variable, we can create it again and go to a spawnpoint.
 				tankCreated = false;
@@ -454,7 +457,9 @@ public class PUNManager : Photon.MonoBehaviour {
 		//Tells the client to start creating the tank based on team.
 		if(PhotonNetwork.isMasterClient) {
 			// Only the master tells the new player its team, so CreatePlayer runs once even though
-			// AddPlayer runs on every client.
+			// AddPlayer runs on every client. The master also sets the team at once, so a player who
+			// leaves before CreatePlayer arrives is taken from the team that counted them.
+			player.SetTeam(team);
 			photonView.RPC("CreatePlayer", player, team);
 		}
 	}
@@ -533,7 +538,12 @@ public class PUNManager : Photon.MonoBehaviour {
 	}
 
 	//If the player presses the power button the match forfeits.
-	void OnApplicationPause() {
+	void OnApplicationPause(bool paused) {
+		// The engine also sends this with false after startup and on resume; only going to the
+		// background counts.
+		if(!paused) {
+			return;
+		}
 		// Any pause leaves the match with no rewards saved, but the fuel already taken stays
 		// spent.
 		ScoreExtensions.SetScore(PhotonNetwork.player,0);

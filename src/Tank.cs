@@ -639,7 +639,7 @@ public class Tank : Photon.MonoBehaviour
                         {
                             if (hit.rigidbody)
                             {
-                                hit.collider.GetComponent<Rigidbody>().AddForceAtPosition(bulletPoint.transform.forward * 100f, hit.point);
+                                hit.rigidbody.AddForceAtPosition(bulletPoint.transform.forward * 100f, hit.point);
                             }
                             if (hit.collider.tag == "Player")
                             {

@@ -152,10 +152,10 @@ public class TankCustomization : MonoBehaviour {
 	}
 	public void OnClickBoost()
 	{
-		if (dataNode.GetCurrentTank () == 0) {
+		if (dataNode.GetCurrentTank () == 0 || dataNode.GetCurrentTank () == 3) {
 			// Each bar's scale is (base + upgrade) / 100. For example, tank 1 has a speed base of
-			// 65, so an upgrade of 10 gives a scale of 0.75 and a label of "75". Tank 3 has no
-			// branch, so its bars and labels keep their previous values.
+			// 65, so an upgrade of 10 gives a scale of 0.75 and a label of "75". Tank 3 shares tank
+			// 0's bases.
 			armorBar.localScale = new Vector3 (1f * ((float)(50 + dataNode.GetUpgrade (dataNode.GetCurrentTank (), 0)) / 100), 1f);
 			speedBar.localScale = new Vector3 (1f * ((float)(50 + dataNode.GetUpgrade (dataNode.GetCurrentTank (), 1)) / 100), 1f);
 			reloadBar.localScale = new Vector3 (1f * ((float)(50 + dataNode.GetUpgrade (dataNode.GetCurrentTank (), 2)) / 100), 1f);

@@ -536,7 +536,7 @@ public class TankOld : Photon.MonoBehaviour
             {
                 if (hit.rigidbody)
                 {
-                    hit.collider.GetComponent<Rigidbody>().AddForceAtPosition(bulletPoint.transform.forward * 100, hit.point);
+                    hit.rigidbody.AddForceAtPosition(bulletPoint.transform.forward * 100, hit.point);
                 }
                 if (hit.collider.tag == "Player" && hit.collider.GetComponent<PhotonView>().owner.GetTeam() != PhotonNetwork.player.GetTeam())
                 {

@@ -45,6 +45,7 @@ public class TripMine : Photon.MonoBehaviour {
                         sentPoints = true;
                     }
                     PhotonNetwork.Destroy(gameObject);
+                    break;
                 }
             }
         }

@@ -108,7 +108,7 @@ public class Turrent : MonoBehaviour {
             {
                 if (hit.rigidbody)
                 {
-                    hit.collider.GetComponent<Rigidbody>().AddForceAtPosition(bulletPoint.transform.forward * 100, hit.point);
+                    hit.rigidbody.AddForceAtPosition(bulletPoint.transform.forward * 100, hit.point);
                 }
 
                 //Spawning lasers

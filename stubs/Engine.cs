@@ -155,11 +155,12 @@ namespace UnityEngine {
 
 		void Purge() { if (objects.RemoveAll(g => g.destroyed) > 0) snapshot = null; }
 
-		// Awake for the behaviours of g (and, deep, of its children) that are active in the hierarchy and not yet awake.
+		// Awake for the behaviours of g (and, deep, of its children) that are active in the hierarchy and not yet awake,
+		// then OnApplicationPause(false): the app is running.
 		internal void Wake(GameObject g, bool deep) {
 			if (building > 0 || g.destroyed) return;
 			for (int i = 0; i < g.comps.Count; i++)
-				if (g.comps[i] is MonoBehaviour m && !m.awoken && g.activeInHierarchy) { m.awoken = true; Call(m, Life(m)[0], null); }
+				if (g.comps[i] is MonoBehaviour m && !m.awoken && g.activeInHierarchy) { m.awoken = true; Call(m, Life(m)[0], null); Send(m, "OnApplicationPause", new object[] { false }); }
 			if (deep) foreach (var t in g.transform.children.ToArray()) Wake(t.gameObject, true);
 		}
 

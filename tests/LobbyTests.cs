@@ -26,6 +26,8 @@ public class LobbyTests : Play
         Assert.True(Shown("Canvas/titleScreen"));
         Run("wait 3");
         Assert.False(Shown("Canvas/titleScreen"));
+        Run("device bob", "wait 0.1");   // nothing saved: the farthest fog
+        Assert.Equal((900f, 950f), On(() => (RenderSettings.fogStartDistance, RenderSettings.fogEndDistance)));
     }
 
     [Fact]
@@ -156,9 +158,12 @@ public class LobbyTests : Play
         Run("Canvas/buyBoostPanel PurchaseBoost");
         Assert.Equal(250, Data.GetMoney());
 
-        Saves("alice", "Tank0 Speed=10", "Money=50000");
+        Saves("alice", "Tank3=1", "Current Tank=3", "Tank3 Speed=10", "Money=50000");
         Restart();
-        Run("device alice", "wait 0.1", "Canvas/customizePanel SetBoost 1");
+        Run("device alice", "wait 0.1", "Canvas/customizePanel OnClickBoost");
+        Assert.Equal(new[] { "51", "60", "51", "51" }, Array.ConvertAll(new[] { "armor", "speed", "reload", "damage" }, s => Text("Canvas/boostPanel/" + s + "PlusText")));
+        Run("Canvas/customizePanel SetBoost 1");
+        Assert.Equal("60", Text("Canvas/buyBoostPanel/speedPlusText"));
         Assert.Equal("Max Level.", Text("Canvas/buyBoostPanel/amountText"));
         Assert.False(Shown("Canvas/buyBoostPanel/buyButton"));
     }

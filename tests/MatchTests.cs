@@ -174,7 +174,9 @@ public class MatchTests : Play
     public void GoingToTheBackgroundForfeitsTheMatch()
     {
         StartMatch();
-        Run("wait 1", "device bob", "pause", "wait 0.5");
+        Run("wait 1", "device bob");
+        Assert.Equal("Main", Game.Current.SceneName);
+        Run("pause", "wait 0.5");
         Assert.Equal("Menu", Game.Current.SceneName);
         Assert.Contains("Fuel=4", System.IO.File.ReadAllLines(System.IO.Path.Combine(Dir, "bob.prefs")));
         Assert.True(On(() => PhotonNetwork.connected));   // the lobby connects again
@@ -185,6 +187,10 @@ public class MatchTests : Play
     public void LeavingPlayersObjectsGoAndTheirTeamShrinks()
     {
         StartMatch();
+        Run("device carol", "Menu Battle");
+        for (int f = 0; f < 90 && Manager("alice").currentAlphaPlayers < 2; f++) Run("wait 0.034");
+        Run("device carol", "Network Manager Exit", "wait 0.5");   // before her team reaches her
+        Assert.Equal((1, 1), (Manager("alice").currentAlphaPlayers, Manager("alice").currentOmegaPlayers));
         Run("device bob", "bob FireButton", "wait 0.2", "Network Manager Exit", "wait 0.5");
         Assert.Equal((1, 0), (Manager("alice").currentAlphaPlayers, Manager("alice").currentOmegaPlayers));
         Assert.Null(TankOf("alice", "bob"));
@@ -238,6 +244,7 @@ public class MatchTests : Play
         Run("device bob");
         Assert.True(Shown("Network Manager/Canvas/respawnOsleriumButton"));
         Run("Network Manager RespawnOslerium", "wait 0.5");
+        Assert.False(Shown("Network Manager/Canvas/TopPanel/respawnText") || Shown("Network Manager/Canvas/respawnOsleriumButton"));
         Assert.True(Vector3.Distance(Where("bob", "bob"), new Vector3(0, 1.5f, -40)) < 3);
         Assert.Equal(-1, Manager("bob").currentOsleurium);
 
