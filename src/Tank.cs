@@ -884,8 +884,7 @@ public class Tank : Photon.MonoBehaviour
 
     void SyncSkin()
     {
-        bool thing = photonView.isMine;
-        if (thing)
+        if (photonView.isMine)
         {
             currentSkin = dataNode.GetCurrentSkin();
             remoteSkin = currentSkin;
